@@ -342,14 +342,11 @@ namespace BellaRex
         }
         public void OnEnableContactAction(Office.IRibbonControl control, bool pressed)
         {
-            // Each toggle saves at once so the choice lasts between sessions. Every toggle also
-            // sets Log.Enabled to its own state, so turning any of them off stops logging too.
+            // Each toggle saves at once so the choice lasts between sessions. Only the Log toggle
+            // sets Log.Enabled; the others log their change while logging is on.
             Properties.Settings.Default.skyEnableContact = pressed;
             Properties.Settings.Default.Save();
-            // The "disabled" line is written before Log.Enabled changes and the "enabled" line
-            // after. In both cases the change is logged while logging is still on.
             if (!pressed) Log.Instance.Debug("EnableContact is now disabled.");
-            Log.Enabled = pressed;
             if (pressed) Log.Instance.Debug("EnableContact is now enabled.");
             // Refreshes the ribbon so the controls that depend on this setting get their state
             // again.
@@ -360,7 +357,6 @@ namespace BellaRex
             Properties.Settings.Default.skyEnableInbox = pressed;
             Properties.Settings.Default.Save();
             if (!pressed) Log.Instance.Debug("EnableInbox is now disabled.");
-            Log.Enabled = pressed;
             if (pressed) Log.Instance.Debug("EnableInbox is now enabled.");
 
             ThisFormRegionCollection formRegions = Globals.FormRegions;
@@ -371,6 +367,8 @@ namespace BellaRex
         {
             Properties.Settings.Default.skyEnableLog = pressed;
             Properties.Settings.Default.Save();
+            // The "disabled" line is written before Log.Enabled changes and the "enabled" line
+            // after. In both cases the change is logged while logging is still on.
             if (!pressed) Log.Instance.Debug("Log is now disabled.");
             Log.Enabled = pressed;
             if (pressed) Log.Instance.Debug("Log is now enabled.");
@@ -380,7 +378,6 @@ namespace BellaRex
             Properties.Settings.Default.skyEnableCallEdit  = pressed;
             Properties.Settings.Default.Save();
             if (!pressed) Log.Instance.Debug("Call Edit Prompt is now disabled.");
-            Log.Enabled = pressed;
             if (pressed) Log.Instance.Debug("Call Edit Prompt is now enabled.");
             QuavaNorRibbon.ribbon.Invalidate();
         }
