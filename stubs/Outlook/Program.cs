@@ -2,7 +2,6 @@
 // loader does, reads its ribbon XML and calls the ribbon's callbacks by name, driven by commands
 // typed on standard input (see README). Dialogs open under the X display and are printed here.
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -50,17 +49,17 @@ static class Program
         foreach (var e in tab.DescendantsAndSelf())
             controls[e.Attribute("id").Value] = e;
         Console.WriteLine("{0} contacts; commands: select [N], show, click ID, type ID TEXT, menu ID, form [NAME [TEXT]], quit", contacts.Count);
-        var lines = new BlockingCollection<string>();
-        new Thread(() => { string line; while ((line = Console.ReadLine()) != null) lines.Add(line); lines.Add("quit"); }) { IsBackground = true }.Start();
-        // Commands run on this thread from a timer, so that they go on while a dialog is open.
-        var timer = new System.Windows.Forms.Timer { Interval = 50 };
-        timer.Tick += (s, e) =>
+        // Each command is posted to this thread, so that it runs even while a dialog is open.
+        var invoker = new System.Windows.Forms.Control();
+        invoker.CreateControl();
+        new Thread(() =>
         {
-            foreach (var form in Application.OpenForms.Cast<Form>().Where(f => seen.Add(f)).ToList())
-                PrintForm(form);
             string line;
-            if (lines.TryTake(out line)) Run(line.Trim());
-        };
+            while ((line = Console.ReadLine()) != null) invoker.BeginInvoke((Action<string>)Run, line.Trim());
+            invoker.BeginInvoke((Action<string>)Run, "quit");
+        }) { IsBackground = true }.Start();
+        var timer = new System.Windows.Forms.Timer { Interval = 50 };
+        timer.Tick += (s, e) => PrintNewForms();
         timer.Start();
         Application.Run();
     }
@@ -73,8 +72,15 @@ static class Program
         return contact;
     }
 
+    static void PrintNewForms()
+    {
+        foreach (var form in Application.OpenForms.Cast<Form>().Where(f => seen.Add(f)).ToList())
+            PrintForm(form);
+    }
+
     static void Run(string line)
     {
+        PrintNewForms();
         Console.WriteLine("> " + line);
         var words = line.Split(new[] { ' ' }, 3);
         var arg = words.Length > 1 ? words[1] : null;
@@ -154,14 +160,15 @@ static class Program
     }
 
     // "form" prints the dialog on top, "form NAME TEXT" sets a control's text and "form NAME"
-    // clicks a button, found by its name or its text.
+    // clicks a button, found by its name, its text or its #number.
     static void RunForm(string[] args)
     {
         var form = Application.OpenForms.Cast<Form>().LastOrDefault();
         if (form == null) { Console.WriteLine("no dialog open"); return; }
         form.Invoke((Action)(() =>
         {
-            var control = args.Length == 0 ? null : All(form).FirstOrDefault(c => c.Name == args[0] || c.Text.Replace("&", "") == args[0]);
+            var all = All(form).ToList();
+            var control = args.Length == 0 ? null : all.FirstOrDefault(c => c.Name == args[0] || c.Text.Replace("&", "") == args[0] || "#" + all.IndexOf(c) == args[0]);
             if (args.Length == 0) PrintForm(form);
             else if (control == null) Console.WriteLine("no control " + args[0]);
             else if (args.Length > 1) control.Text = args[1];
@@ -178,7 +185,8 @@ static class Program
     {
         var message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
         Console.WriteLine("[dialog {0}] {1}", form.Text, message == null ? "" : message.GetValue(form));
-        foreach (var c in All(form).Where(c => c.Name != "" || c is Button))
-            Console.WriteLine("  {0} ({1}) {2}", c.Name, c.GetType().Name, c.Text);
+        var all = All(form).ToList();
+        for (int i = 0; i < all.Count; i++)
+            Console.WriteLine("  #{0} {1} ({2}) {3}", i, all[i].Name, all[i].GetType().Name, all[i].Text);
     }
 }
