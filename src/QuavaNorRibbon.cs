@@ -400,13 +400,13 @@ namespace BellaRex
                     try
                     {
                         bool add = false;
-                        // The lookup searches by skyUser, but create and update send skyUsername.
+                        // The lookup, create and update all name skyUser, the user of skyDomain.
                         // An existing contact is found by first and last name only.
                         List<PbxContact> contacts = quavanorAPI.ReadContact(Properties.Settings.Default.skyDomain, Properties.Settings.Default.skyUser, contactItem.FirstName, contactItem.LastName);
                         if (contacts.Count == 0)
                         {   
                             var response = quavanorAPI.ContactCreate(Properties.Settings.Default.skyDomain,
-                                Properties.Settings.Default.skyUsername,
+                                Properties.Settings.Default.skyUser,
                                 contactItem.FirstName,
                                 contactItem.LastName,
                                 contactItem.HomeTelephoneNumber,
@@ -427,7 +427,7 @@ namespace BellaRex
                         else
                         {
                             var response = quavanorAPI.ContactUpdate(Properties.Settings.Default.skyDomain,
-                                Properties.Settings.Default.skyUsername,
+                                Properties.Settings.Default.skyUser,
                                 contactItem.FirstName,
                                 contactItem.LastName,
                                 contactItem.HomeTelephoneNumber,

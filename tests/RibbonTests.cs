@@ -22,13 +22,13 @@ public class TestHost : IRibbonUI, IRibbonControl
 }
 
 /// <summary>Starts the add-in as Outlook does and hands its ribbon to each test.</summary>
-public class RibbonTests
+public abstract class AddInTest
 {
     protected readonly Outlook.Application app = new Outlook.Application();
     protected readonly TestHost host = new TestHost();
     protected readonly QuavaNorRibbon ribbon;
 
-    public RibbonTests()
+    protected AddInTest()
     {
         var s = Settings.Default;
         s.skyAreaCode = "212"; s.skyCountryCode = "1"; s.skyInternatioanlPrefix = "011"; s.skyDefaultDialLength = "11";
@@ -46,6 +46,10 @@ public class RibbonTests
         return method != null && returns.IsAssignableFrom(method.ReturnType);
     }
 
+}
+
+public class RibbonTests : AddInTest
+{
     [Fact]
     public void EveryCallbackInTheXmlFitsItsControl()
     {
