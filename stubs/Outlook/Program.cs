@@ -97,7 +97,7 @@ static class Program
             RunForm(words.Skip(1).ToArray());
         else if (e == null)
             Console.WriteLine("unknown command");
-        else if (!Enabled(e))
+        else if (!Flag(e, "getEnabled"))
             Console.WriteLine(arg + " is disabled");
         else if (words[0] == "click" && e.Name.LocalName == "toggleButton")
             Callback(Attr(e, "onAction"), Control(e), !(bool)Callback(Attr(e, "getPressed"), Control(e)));
@@ -119,9 +119,10 @@ static class Program
         return new RibbonControl { Id = Attr(e, "id"), Tag = Attr(e, "tag"), Context = app.ActiveExplorer() };
     }
 
-    static bool Enabled(XElement e)
+    /// <summary>A control's getEnabled or getVisible: true where the XML names no callback.</summary>
+    static bool Flag(XElement e, string callback)
     {
-        return Attr(e, "getEnabled") == null || (Callback(Attr(e, "getEnabled"), Control(e)) as bool? ?? false);
+        return Attr(e, callback) == null || (Callback(Attr(e, callback), Control(e)) as bool? ?? false);
     }
 
     static object Callback(string name, params object[] args)
@@ -144,7 +145,7 @@ static class Program
             .Select(v => v.name + "=" + (v.value is Image ? "image " + ((Image)v.value).Size : v.value));
         Console.WriteLine("{0}{1} {2} {3}{4}", indent, e.Name.LocalName, Attr(e, "id"),
             Attr(e, "label") == null ? "" : "label=" + Attr(e, "label") + " ", string.Join(" ", values));
-        if (Attr(e, "getVisible") == null || (Callback(Attr(e, "getVisible"), Control(e)) as bool? ?? false))
+        if (Flag(e, "getVisible"))
             foreach (var child in e.Elements())
                 Show(child, indent + "  ");
     }

@@ -51,7 +51,8 @@ namespace PbxServer
             var route = request.HttpMethod + " " + request.Url.AbsolutePath.Trim('/');
             var account = accounts.FirstOrDefault(a => a[0] == p["username"]);
             var book = Book(p["domain"] + "/" + p["user"]);
-            var contact = book.FirstOrDefault(c => c["first"] == p["first"] && c["last"] == p["last"]);
+            var matches = book.Where(c => c["first"] == p["first"] && c["last"] == p["last"]).ToList();
+            var contact = matches.FirstOrDefault();
             string[] caller;
             tokens.TryGetValue((request.Headers["Authorization"] ?? "").Replace("Bearer ", ""), out caller);
             int status = 200;
@@ -72,7 +73,7 @@ namespace PbxServer
                 else reply = new { user = account[2], domain = account[3], area_code = account[4] };
             }
             else if (caller == null) status = 401;
-            else if (route == "GET contacts") reply = book.Where(c => c["first"] == p["first"] && c["last"] == p["last"]);
+            else if (route == "GET contacts") reply = matches;
             else if (route == "POST contacts")
             {
                 book.Add(contact = p.AllKeys.ToDictionary(k => k, k => p[k]));
