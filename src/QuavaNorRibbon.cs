@@ -276,7 +276,7 @@ namespace BellaRex
                                 // The button IDs share the count with the plain-number loop below,
                                 // so every ID in the menu stays unique. Ribbon XML rejects
                                 // duplicate control IDs.
-                                strMenu += @"<button id=""new_button_" + ++count + @""" label=""" + extNums[i].Key + @" " + mtch.Groups[2].Value + @""" onAction=""QuavaNorContactDialerDynamicClick"" tag=""" + mtch.Groups[2].Value + @""" />";
+                                strMenu += @"<button id=""new_button_" + ++count + @""" label=""" + extNums[i].Key + @" " + mtch.Groups[2].Value + @""" onAction=""QuavaNorContactDialerDynamicClick"" tag=""" + CallingRule(mtch.Groups[2].Value) + @""" />";
                             }
                         }
                     }
@@ -286,8 +286,7 @@ namespace BellaRex
                         var phone = nonExtNums[i];
                         var num = phone.Value;
                         // The tag holds a number CallingRule has already converted, and the click
-                        // handler applies CallingRule again. Converting twice must give the same
-                        // number, or the dialed number changes.
+                        // handler dials it as it is.
                         strMenu += @"<button id=""new_button_" + ++count + @""" label=""" + phone.Key + @" " + num + @""" onAction=""QuavaNorContactDialerDynamicClick"" tag=""" + num + @""" />";
                     }
                 }
@@ -456,9 +455,9 @@ namespace BellaRex
         public void QuavaNorContactDialerDynamicClickFax(Office.IRibbonControl control)
         {
             string number = control.Tag;
-            // Tags of four characters or fewer are sent on unchanged, while longer tags are
-            // converted again by CallingRule.
-            string appliedNumber = number.Length > 4 ? QuavaNorRibbon.CallingRule(number) : number;
+            // The fax menu's tags are already converted by CallingRule, so they are sent on
+            // unchanged.
+            string appliedNumber = number;
             var form = new FileSelectForm(appliedNumber);
             form.StartPosition = FormStartPosition.CenterParent;
             var result = form.ShowDialog();
@@ -499,7 +498,7 @@ namespace BellaRex
             
             string number = control.Tag;
             
-            string appliedNumber = QuavaNorRibbon.CallingRule(number);
+            string appliedNumber = number;
 
             var form = new NumberForm(appliedNumber);
             form.StartPosition = FormStartPosition.CenterParent;
@@ -526,10 +525,10 @@ namespace BellaRex
         {
 
             dynamic activeExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
-            // This uses late binding through dynamic. If the first selected item has no
-            // BusinessTelephoneNumber, such as a mail item, it throws at run time. The same
-            // happens when nothing is selected.
-            string number = activeExplorer.Selection[1].BusinessTelephoneNumber as string;
+            // When nothing is selected, or the first selected item is not a contact (a mail item,
+            // say), the form opens with no number, as the caption then reads just "Call ".
+            var contactItem = activeExplorer.Selection.Count > 0 ? activeExplorer.Selection[1] as Microsoft.Office.Interop.Outlook.ContactItem : null;
+            string number = contactItem != null ? contactItem.BusinessTelephoneNumber : "";
             
             string appliedNumber = QuavaNorRibbon.CallingRule(number);
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using BellaRex;
 using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -45,7 +46,7 @@ public class PbxTests : AddInTest
         {
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
             {
-                dialogs.Add(form.Text);
+                dialogs.Add(form.Text + string.Concat(form.Controls.Find("textBox1", false).Select(box => " " + box.Text)));
                 form.DialogResult = result;
             }
         };
@@ -70,13 +71,15 @@ public class PbxTests : AddInTest
     public void MenuCallIsPlacedOnOkOnly()
     {
         int calls = PbxServer.Program.Calls.Count;
-        host.Tag = "2125550100";
+        Settings.Default.skyCountryCode = "44";
+        app.ActiveExplorer().Select(new Outlook.ContactItem { MobileTelephoneNumber = "555-0142" });
+        host.Tag = (string)XElement.Parse(ribbon.GetGynamicMenuContent(host)).Elements().Single().Attribute("tag");
         Answering(DialogResult.Cancel, () => ribbon.QuavaNorContactDialerDynamicClick(host));
         Answering(DialogResult.OK, () => ribbon.QuavaNorContactDialerDynamicClick(host));
-        Assert.Equal(new[] { "101@acme.example 12125550100" }, PbxServer.Program.Calls.Skip(calls));
+        Assert.Equal(new[] { "101@acme.example 445550142" }, PbxServer.Program.Calls.Skip(calls));
         Settings.Default.skyToken = "not issued";
         Assert.False(QuavaNorAPI.Call("12125550100"));
-        Assert.Equal(new[] { "Call", "Call" }, dialogs);
+        Assert.Equal(new[] { "Call 445550142", "Call 445550142" }, dialogs);
     }
 
     [Fact]
@@ -90,6 +93,11 @@ public class PbxTests : AddInTest
         var saved = Directory.GetFiles(PbxServer.Program.FaxFolder).OrderBy(File.GetLastWriteTime).Last();
         Assert.EndsWith(Path.GetFileName(file), saved);
         Assert.Equal("a page", File.ReadAllText(saved));
+        Settings.Default.skyCountryCode = "44";
+        app.ActiveExplorer().Select(new Outlook.ContactItem { BusinessFaxNumber = "555-0199" });
+        host.Tag = (string)XElement.Parse(ribbon.GetGynamicMenuContentFax(host)).Elements().Single().Attribute("tag");
+        Answering(DialogResult.Cancel, () => ribbon.QuavaNorContactDialerDynamicClickFax(host));
+        Assert.Equal(new[] { "Fax 445550199" }, dialogs);
     }
 
     [Fact]
