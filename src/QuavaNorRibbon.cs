@@ -110,11 +110,6 @@ namespace BellaRex
                     businessPhoneNumber = CallingRule(contactItem.BusinessTelephoneNumber);
                 }
             }
-            else
-            {
-                var context = control.Context as Microsoft.Office.Interop.Outlook.Inspector;
-                
-            }
             return "Call " + businessPhoneNumber;
         }
 
@@ -172,8 +167,6 @@ namespace BellaRex
 
             if (selection.Count == 1)
             {
-                var phones = new List<string>();
-
                 var contactItem =
                     (selection[1] as
                         Microsoft.Office.Interop.Outlook.ContactItem);
@@ -244,7 +237,7 @@ namespace BellaRex
                     // lists.
                     var extNums = phones.Where(p => !string.IsNullOrEmpty(p.Value))
                         .Where(p => p.Value.IndexOf("x", StringComparison.OrdinalIgnoreCase) > -1 && p.Value.Length > 2)
-                        .Select(p => p).Distinct().ToList();
+                        .Distinct().ToList();
                     var nonExtNums = phones.Where(p => !string.IsNullOrEmpty(p.Value))
                         .Where(p => p.Value.IndexOf("x", StringComparison.OrdinalIgnoreCase) == -1 && p.Value.Length > 2)
                         .Select(p => new KeyValuePair<string, string>(p.Key, CallingRule(p.Value))).Distinct().ToList();
@@ -291,11 +284,6 @@ namespace BellaRex
                     }
                 }
             }
-            else
-            {
-                var context = control.Context as Microsoft.Office.Interop.Outlook.Inspector;
-
-            }
             strMenu += @"</menu>";
             return strMenu;
         }
@@ -317,10 +305,6 @@ namespace BellaRex
 
         public void HyperLinkResolve(Office.IRibbonControl control)
         {
-            Microsoft.Office.Interop.Outlook.Explorer myOlExp = control.Context as Microsoft.Office.Interop.Outlook.Explorer;
-            if (myOlExp != null)
-            {
-            }
         }
         #region Togles
         public bool enableContactGetPressed(Office.IRibbonControl control)
@@ -358,8 +342,6 @@ namespace BellaRex
             if (!pressed) Log.Instance.Debug("EnableInbox is now disabled.");
             if (pressed) Log.Instance.Debug("EnableInbox is now enabled.");
 
-            ThisFormRegionCollection formRegions = Globals.FormRegions;
-            
             QuavaNorRibbon.ribbon.Invalidate();
         }
         public void OnLogEnableAction(Office.IRibbonControl control, bool pressed)
@@ -390,7 +372,6 @@ namespace BellaRex
             Microsoft.Office.Interop.Outlook.Selection selection = Globals.ThisAddIn.Application.ActiveExplorer().Selection;
             if (selection.Count == 1)
             {
-                Dictionary<string, string> phones = new Dictionary<string, string>();
                 Microsoft.Office.Interop.Outlook.ContactItem contactItem =
                     (selection[1] as
                         Microsoft.Office.Interop.Outlook.ContactItem);
@@ -454,10 +435,9 @@ namespace BellaRex
 
         public void QuavaNorContactDialerDynamicClickFax(Office.IRibbonControl control)
         {
-            string number = control.Tag;
             // The fax menu's tags are already converted by CallingRule, so they are sent on
             // unchanged.
-            string appliedNumber = number;
+            string appliedNumber = control.Tag;
             var form = new FileSelectForm(appliedNumber);
             form.StartPosition = FormStartPosition.CenterParent;
             var result = form.ShowDialog();
@@ -495,10 +475,7 @@ namespace BellaRex
 
         public void QuavaNorContactDialerDynamicClick(Office.IRibbonControl control)
         {
-            
-            string number = control.Tag;
-            
-            string appliedNumber = number;
+            string appliedNumber = control.Tag;
 
             var form = new NumberForm(appliedNumber);
             form.StartPosition = FormStartPosition.CenterParent;
@@ -568,8 +545,6 @@ namespace BellaRex
             // any length test. Every length rule below counts only these kept characters.
             businessNumber = digitsOnly.Replace(businessNumber, "");
             if (string.IsNullOrEmpty(businessNumber)) return string.Empty;
-            string num = Properties.Settings.Default.skyCountryCode;
-            string pre = Properties.Settings.Default.skyInternatioanlPrefix;
             // TryParse sets len to 0 when the setting does not parse, so the preset 11 is not kept
             // as a fallback. With len 0, the branch for countries other than "1" never applies.
             int len = 11;

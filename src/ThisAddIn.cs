@@ -13,7 +13,6 @@ namespace BellaRex
         {
             Application = application;
             Globals.ThisAddIn = this;
-            Globals.FormRegions = new ThisFormRegionCollection();
         }
 
         public Outlook.Application Application { get; private set; }
@@ -34,11 +33,5 @@ namespace BellaRex
     internal sealed partial class Globals
     {
         internal static ThisAddIn ThisAddIn;
-        internal static ThisFormRegionCollection FormRegions;
-    }
-
-    /// <summary>The add-in's form regions; it has none open yet.</summary>
-    internal sealed partial class ThisFormRegionCollection
-    {
     }
 }

@@ -16,9 +16,7 @@ public class TestHost : IRibbonUI, IRibbonControl
 {
     public int Invalidated;
     public void Invalidate() { Invalidated++; }
-    public string Id { get { return "test"; } }
     public string Tag { get; set; }
-    public object Context { get { return null; } }
 }
 
 /// <summary>Starts the add-in as Outlook does and hands its ribbon to each test.</summary>

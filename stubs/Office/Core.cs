@@ -14,8 +14,6 @@ namespace Microsoft.Office.Core
 
     public interface IRibbonControl
     {
-        string Id { get; }
         string Tag { get; }
-        object Context { get; }
     }
 }

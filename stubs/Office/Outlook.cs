@@ -33,8 +33,6 @@ namespace Microsoft.Office.Interop.Outlook
         public object this[object Index] { get { return items[(int)Index - 1]; } }
     }
 
-    public interface Inspector { }
-
     public class ContactItem
     {
         public string FirstName { get; set; } = "";

@@ -16,9 +16,7 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 
 class RibbonControl : IRibbonControl
 {
-    public string Id { get; set; }
     public string Tag { get; set; }
-    public object Context { get; set; }
 }
 
 class RibbonUI : IRibbonUI
@@ -116,7 +114,7 @@ static class Program
 
     static RibbonControl Control(XElement e)
     {
-        return new RibbonControl { Id = Attr(e, "id"), Tag = Attr(e, "tag"), Context = app.ActiveExplorer() };
+        return new RibbonControl { Tag = Attr(e, "tag") };
     }
 
     /// <summary>A control's getEnabled or getVisible: true where the XML names no callback.</summary>
