@@ -39,16 +39,16 @@ namespace BellaRex
 
         public string GetAreaCode(Office.IRibbonControl control)
         {
-            return string.Format("Area " + Properties.Settings.Default.skyAreaCode); 
+            return "Area " + Properties.Settings.Default.skyAreaCode;
         }
         public string GetDomain(Office.IRibbonControl control)
         {
-            return string.Format("Dom " + Properties.Settings.Default.skyDomain); 
+            return "Dom " + Properties.Settings.Default.skyDomain;
         }
 
         public string GetUser(Office.IRibbonControl control)
         {
-            return string.Format("User " + Properties.Settings.Default.skyUser);
+            return "User " + Properties.Settings.Default.skyUser;
         }
 
         public string HiddenPassword { get; set; }
@@ -501,7 +501,7 @@ namespace BellaRex
         public void QuavaNorContactDialerClick(Office.IRibbonControl control)
         {
 
-            dynamic activeExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
+            var activeExplorer = Globals.ThisAddIn.Application.ActiveExplorer();
             // When nothing is selected, or the first selected item is not a contact (a mail item,
             // say), the form opens with no number, as the caption then reads just "Call ".
             var contactItem = activeExplorer.Selection.Count > 0 ? activeExplorer.Selection[1] as Microsoft.Office.Interop.Outlook.ContactItem : null;
