@@ -9,14 +9,14 @@ namespace BellaRex
     /// </summary>
     public class NumberForm : Form
     {
-        public TextBox textBox1 = new TextBox { Name = "textBox1", Location = new Point(12, 12), Width = 200 };
+        public TextBox numberTextBox = new TextBox { Name = "numberTextBox", Location = new Point(12, 12), Width = 200 };
 
         public NumberForm(string number)
         {
             Text = "Call";
-            textBox1.Text = number;
-            textBox1.ReadOnly = !Properties.Settings.Default.skyEnableCallEdit;
-            Controls.Add(textBox1);
+            numberTextBox.Text = number;
+            numberTextBox.ReadOnly = !Properties.Settings.Default.skyEnableCallEdit;
+            Controls.Add(numberTextBox);
             AddOkCancel(this, 44);
         }
 

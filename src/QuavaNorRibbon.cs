@@ -306,7 +306,7 @@ namespace BellaRex
         public void HyperLinkResolve(Office.IRibbonControl control)
         {
         }
-        #region Togles
+        #region Toggles
         public bool enableContactGetPressed(Office.IRibbonControl control)
         {
             return Properties.Settings.Default.skyEnableContact;
@@ -363,7 +363,7 @@ namespace BellaRex
             QuavaNorRibbon.ribbon.Invalidate();
         }
         #endregion
-        #region Addtoms
+        #region Add to contacts
 
         public void AddToQuavaNorContacts(IRibbonControl control)
         {
@@ -445,10 +445,10 @@ namespace BellaRex
             {
                 // The number, caller ID and file are read from the form before the task starts, so
                 // the background send does not touch form controls.
-                appliedNumber = form.textBox1.Text;
-                var caller_id = form.comboBox1.SelectedValue as string;
-                var filename = form.label3.Tag as string;
-                var api = new QuavaNorFaxAPI2();
+                appliedNumber = form.numberTextBox.Text;
+                var caller_id = form.callerIdComboBox.SelectedValue as string;
+                var filename = form.fileLabel.Tag as string;
+                var api = new QuavaNorFaxAPI();
                 // The fax is sent on a pool thread so Outlook does not freeze during the upload.
                 // The continuation has no scheduler given, so its message box is shown from a pool
                 // thread. task.Result rethrows, wrapped in an AggregateException, any error thrown
@@ -482,7 +482,7 @@ namespace BellaRex
             var result = form.ShowDialog();
             if (result == DialogResult.OK)
             {
-                appliedNumber = form.textBox1.Text;
+                appliedNumber = form.numberTextBox.Text;
                 if (QuavaNorAPI.Call(appliedNumber))
                 {
                        Log.Instance.Debug(string.Format("Your call request has been sent to {0}", appliedNumber));
@@ -514,7 +514,7 @@ namespace BellaRex
             var result = form.ShowDialog();
             if (result == DialogResult.OK)
             {
-                appliedNumber = form.textBox1.Text;
+                appliedNumber = form.numberTextBox.Text;
                 if (QuavaNorAPI.Call(appliedNumber))
                 {
                     System.Windows.Forms.MessageBox.Show(string.Format("Your call request has been sent to {0}", appliedNumber), "SoltaRia");

@@ -46,7 +46,7 @@ public class PbxTests : AddInTest
         {
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
             {
-                dialogs.Add(form.Text + string.Concat(form.Controls.Find("textBox1", false).Select(box => " " + box.Text)));
+                dialogs.Add(form.Text + string.Concat(form.Controls.Find("numberTextBox", false).Select(box => " " + box.Text)));
                 form.DialogResult = result;
             }
         };
@@ -86,10 +86,10 @@ public class PbxTests : AddInTest
     public void FaxIsUploadedFromTheDomainsNumber()
     {
         FileSelectForm.FAX_NUMBERS = null;
-        Assert.Equal(new[] { "12125550150", "12125550151" }, (List<string>)new FileSelectForm("12125550199").comboBox1.DataSource);
+        Assert.Equal(new[] { "12125550150", "12125550151" }, (List<string>)new FileSelectForm("12125550199").callerIdComboBox.DataSource);
         var file = Path.GetTempFileName();
         File.WriteAllText(file, "a page");
-        Assert.True(new QuavaNorFaxAPI2().Send("12125550199", file, "12125550150", "acme.example"));
+        Assert.True(new QuavaNorFaxAPI().Send("12125550199", file, "12125550150", "acme.example"));
         var saved = Directory.GetFiles(PbxServer.Program.FaxFolder).OrderBy(File.GetLastWriteTime).Last();
         Assert.EndsWith(Path.GetFileName(file), saved);
         Assert.Equal("a page", File.ReadAllText(saved));

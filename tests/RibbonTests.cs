@@ -131,7 +131,7 @@ public class RibbonTests : AddInTest
         ribbon.OnEnableEditCallPromptAction(host, false);
         Assert.True(Log.Enabled);
         Assert.False(ribbon.enableContactGetPressed(host));
-        Assert.True(new NumberForm("1").textBox1.ReadOnly);
+        Assert.True(new NumberForm("1").numberTextBox.ReadOnly);
         ribbon.OnLogEnableAction(host, false);
         ribbon.OnEnableInboxAction(host, false);
         Assert.False(Log.Enabled);

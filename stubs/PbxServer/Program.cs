@@ -1,5 +1,5 @@
 // Stand-in for the vendor's PBX web API: not the PBX. It serves the requests that the add-in's
-// QuavaNorAPI and QuavaNorFaxAPI2 send, over HttpListener on localhost, for the accounts in the
+// QuavaNorAPI and QuavaNorFaxAPI send, over HttpListener on localhost, for the accounts in the
 // file named on its command line, one a line: username password user domain area-code fax,fax.
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ using System.Net;
 namespace BellaRex
 {
     /// <summary>The PBX's fax service, through the same web API as QuavaNorAPI.</summary>
-    public class QuavaNorFaxAPI2
+    public class QuavaNorFaxAPI
     {
         /// <summary>Uploads the file as a fax to the number; false when the server refuses it.</summary>
         public bool Send(string number, string file, string callerId, string domain)
