@@ -539,49 +539,49 @@ namespace BellaRex
         /// throws on null, so callers must pass a string. An input with no digits and no plus gives
         /// an empty string, which the fax menu uses to drop a number.
         /// </summary>
-        public static string CallingRule(string businessNumber)
+        public static string CallingRule(string number)
         {
             // Keeps only digits and the plus sign, so "(555) 123-4567" becomes "5551234567" before
             // any length test. Every length rule below counts only these kept characters.
-            businessNumber = digitsOnly.Replace(businessNumber, "");
-            if (string.IsNullOrEmpty(businessNumber)) return string.Empty;
+            number = digitsOnly.Replace(number, "");
+            if (string.IsNullOrEmpty(number)) return string.Empty;
             // TryParse sets len to 0 when the setting does not parse, so the preset 11 is not kept
             // as a fallback. With len 0, the branch for countries other than "1" never applies.
             int len = 11;
             int.TryParse(Properties.Settings.Default.skyDefaultDialLength, out len);
             // With country code "1", a 7-digit number gets the country code and the saved area
             // code in front. For example "5551234" with area code "212" becomes "12125551234".
-            if (businessNumber.Length == 7 && Properties.Settings.Default.skyCountryCode == "1")
+            if (number.Length == 7 && Properties.Settings.Default.skyCountryCode == "1")
             {
-                businessNumber = string.Format("{0}{1}{2}", Properties.Settings.Default.skyCountryCode, Properties.Settings.Default.skyAreaCode, businessNumber);
+                number = string.Format("{0}{1}{2}", Properties.Settings.Default.skyCountryCode, Properties.Settings.Default.skyAreaCode, number);
             }
-            else if (businessNumber.Length == 10 && Properties.Settings.Default.skyCountryCode == "1")
+            else if (number.Length == 10 && Properties.Settings.Default.skyCountryCode == "1")
             {
-                businessNumber = string.Format("{0}{1}", Properties.Settings.Default.skyCountryCode, businessNumber);
+                number = string.Format("{0}{1}", Properties.Settings.Default.skyCountryCode, number);
             }
-            else if (Properties.Settings.Default.skyCountryCode != "1" && businessNumber.Length < len)
+            else if (Properties.Settings.Default.skyCountryCode != "1" && number.Length < len)
             {
-                businessNumber = string.Format("{0}{1}", Properties.Settings.Default.skyCountryCode, businessNumber);
+                number = string.Format("{0}{1}", Properties.Settings.Default.skyCountryCode, number);
             }
-            else if (businessNumber.StartsWith("+"))
+            else if (number.StartsWith("+"))
             {
                 var cl = Properties.Settings.Default.skyCountryCode.Length;
                 // A foreign country code swaps the plus for the international prefix. With prefix
                 // "011", "+441234567890" becomes "011441234567890". Replace swaps every plus in
                 // the string, not only the first.
-                if (businessNumber.Substring(1, cl) != Properties.Settings.Default.skyCountryCode)
+                if (number.Substring(1, cl) != Properties.Settings.Default.skyCountryCode)
                 {
-                    businessNumber = businessNumber.Replace("+", Properties.Settings.Default.skyInternatioanlPrefix);
+                    number = number.Replace("+", Properties.Settings.Default.skyInternatioanlPrefix);
                 }
-                else if (businessNumber.Substring(1, cl) == Properties.Settings.Default.skyCountryCode)
+                else if (number.Substring(1, cl) == Properties.Settings.Default.skyCountryCode)
                 {
                     // When the number already carries the home country code, the plus is just
                     // dropped. "+12125551234" with code "1" becomes "12125551234".
-                    businessNumber = businessNumber.Replace("+", "");
+                    number = number.Replace("+", "");
                 }
 
             }
-            return businessNumber;
+            return number;
         }
 
         public void QuavaNorSaveConfigClick(Office.IRibbonControl control)
