@@ -11,7 +11,7 @@ using Xunit;
 using Outlook = Microsoft.Office.Interop.Outlook;
 using Settings = BellaRex.Properties.Settings;
 
-/// <summary>The jobs against the PBX stand-in, started in this process on a free port.</summary>
+/// <summary>The ribbon's actions against the PBX stand-in, started in this process on a free port.</summary>
 public class PbxTests : AddInTest
 {
     static readonly string url = StartServer();
@@ -38,8 +38,8 @@ public class PbxTests : AddInTest
         ribbon.QuavaNorSaveConfigClick(host);
     }
 
-    /// <summary>Runs a job, answering each dialog that it opens with the given result.</summary>
-    void Answering(DialogResult result, Action job)
+    /// <summary>Runs an action, answering each dialog that it opens with the given result.</summary>
+    void Answering(DialogResult result, Action action)
     {
         var timer = new Timer { Interval = 50 };
         timer.Tick += (sender, e) =>
@@ -51,7 +51,7 @@ public class PbxTests : AddInTest
             }
         };
         timer.Start();
-        job();
+        action();
         timer.Stop();
     }
 
